@@ -57,10 +57,10 @@ public class PositionalOverlay
         // cos for Z), so 0 means straight ahead of the target once its rotation is subtracted.
         float angle = MathF.Atan2(dx, dz) - targetRot;
         if (plugin.Configuration.InvertAngle)
-            angle = -angle;
+            angle = MathF.PI - angle;
 
-        // The offset is applied after the optional mirror, so inverting also flips the heading but
-        // not the offset.
+        // Inverting mirrors the heading across the target's sides, so front and rear swap and flanks
+        // stay flanks; the offset is applied after the mirror, so it is not mirrored itself.
         angle += plugin.Configuration.AngleOffsetDegrees * (MathF.PI / 180f);
         while (angle > MathF.PI) angle -= 2f * MathF.PI;
         while (angle < -MathF.PI) angle += 2f * MathF.PI;
@@ -68,9 +68,9 @@ public class PositionalOverlay
         // Example: a wrapped angle of -2.0 rad gives about 114.6 degrees, which falls in the flank
         // band.
         float absAngle = MathF.Abs(angle * (180f / MathF.PI));
-        // Front spans 180 degrees (±90), each flank 45 degrees, and rear the remaining 90 degrees
-        // (±45 from behind).
-        if (absAngle <= 90f)
+        // The game's four quarters: front within 45 degrees of the heading, each flank from 45 to
+        // 135 degrees, and rear the remaining 90 degrees (±45 from behind).
+        if (absAngle <= 45f)
             return Positional.Front;
         if (absAngle <= 135f)
             return Positional.Flank;
