@@ -106,7 +106,7 @@ public class PluginTests : IDisposable
         host.OpenSettings();
         ImGui.Pressed.Add("Match game ring size");
         Frame();
-        Assert.Equal(2.4f, Load().Item2.Configuration.RingRadius);
+        Assert.Contains("\"RingRadius\": 2.4,", File.ReadAllText(settingsPath));
     }
 
     [Fact]
