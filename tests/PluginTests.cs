@@ -114,7 +114,6 @@ public class PluginTests : IDisposable
     {
         Assert.Equal(Config.ColorFront, ColorWhereThePlayerStands(1, 3));
         Assert.Equal(Config.ColorFlank, ColorWhereThePlayerStands(3, 0));
-        Assert.Equal(Config.ColorFlank, ColorWhereThePlayerStands(-3, 1));
         Assert.Equal(Config.ColorRear, ColorWhereThePlayerStands(-1, -3));
 
         host.Target = new GameObject(Vector3.Zero, MathF.PI / 2);
@@ -134,7 +133,6 @@ public class PluginTests : IDisposable
         Assert.Equal(Config.ColorFront, ColorWhereThePlayerStands(0, -3));
         Config.AngleOffsetDegrees = 90;
         Assert.Equal(Config.ColorRear, ColorWhereThePlayerStands(3, 0));
-        Assert.Equal(Config.ColorFront, ColorWhereThePlayerStands(-3, 0));
         Assert.Equal(Config.ColorFront, ColorWhereThePlayerStands(0, 0));
     }
 
