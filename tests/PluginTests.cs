@@ -113,7 +113,7 @@ public class PluginTests : IDisposable
     public void RingTakesTheColourOfThePlayersQuarter()
     {
         Assert.Equal(Config.ColorFront, ColorWhereThePlayerStands(1, 3));
-        Assert.Equal(Config.ColorFlank, ColorWhereThePlayerStands(3, 0));
+        Assert.Equal(Config.ColorFlank, ColorWhereThePlayerStands(5, 3));
         Assert.Equal(Config.ColorRear, ColorWhereThePlayerStands(-1, -3));
 
         host.Target = new GameObject(Vector3.Zero, MathF.PI / 2);
