@@ -91,24 +91,24 @@ public class ConfigWindow : Window
         ImGui.Text("Ring colors (Front / Flank / Rear)");
         ImGui.Spacing();
 
-        var f = cfg.ColorFront;
-        if (ImGui.ColorEdit4("Front", ref f, ImGuiColorEditFlags.AlphaBar))
+        var front = cfg.ColorFront;
+        if (ImGui.ColorEdit4("Front", ref front, ImGuiColorEditFlags.AlphaBar))
         {
-            cfg.ColorFront = f;
+            cfg.ColorFront = front;
             Save();
         }
 
-        var fl = cfg.ColorFlank;
-        if (ImGui.ColorEdit4("Flank", ref fl, ImGuiColorEditFlags.AlphaBar))
+        var flank = cfg.ColorFlank;
+        if (ImGui.ColorEdit4("Flank", ref flank, ImGuiColorEditFlags.AlphaBar))
         {
-            cfg.ColorFlank = fl;
+            cfg.ColorFlank = flank;
             Save();
         }
 
-        var r = cfg.ColorRear;
-        if (ImGui.ColorEdit4("Rear", ref r, ImGuiColorEditFlags.AlphaBar))
+        var rear = cfg.ColorRear;
+        if (ImGui.ColorEdit4("Rear", ref rear, ImGuiColorEditFlags.AlphaBar))
         {
-            cfg.ColorRear = r;
+            cfg.ColorRear = rear;
             Save();
         }
 
